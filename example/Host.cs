@@ -179,7 +179,7 @@ public class Host
     //------------------------------------------------------------------------------
 
     // The game field, top line first, each cell in column order as its field box's label and
-    // alpha, with * where the player's box stands on it; then the falling box.
+    // alpha, with * and its alpha where the player's box stands on it; then the falling box.
     void ShowField()
     {
         if (!scene.gameField.activeSelf)
@@ -201,8 +201,7 @@ public class Host
             {
                 GameObject player = cell.GetChild(gameType).gameObject;
                 GameObject fieldBox = cell.GetChild(1 - gameType).gameObject;
-                string alpha = fieldBox.GetComponent<SpriteRenderer>().color.a.ToString("0.00", CultureInfo.InvariantCulture);
-                return fieldBox.name + " " + alpha + (player.activeSelf && player.transform != falling ? "*" : "");
+                return fieldBox.name + " " + Alpha(fieldBox) + (player.activeSelf && player.transform != falling ? " *" + Alpha(player) : "");
             })));
         }
         if (falling != null)
@@ -214,6 +213,11 @@ public class Host
                 + ", parachute " + parachute + " " + scene.parashute.transform.localScale.x.ToString("0.00", CultureInfo.InvariantCulture)
                 + (scene.imgPrsht.activeInHierarchy ? ", parachute icon shown" : ""));
         }
+    }
+
+    static string Alpha(GameObject box)
+    {
+        return box.GetComponent<SpriteRenderer>().color.a.ToString("0.00", CultureInfo.InvariantCulture);
     }
 
     // The column (or row) of a world position: 0 at -4.48, one a cell of 1.28.
