@@ -106,7 +106,7 @@ public class Host
     {
         GameObject go = scene.Find(name);
         T control = go == null ? null : go.GetComponent<T>();
-        string why = control == null ? "there is no " + typeof(T).Name.ToLower() + " " + name
+        string why = control == null ? "there is no " + (typeof(T) == typeof(Button) ? "button " : "control ") + name
             : !go.activeInHierarchy ? name + " is not shown"
             : !control.interactable ? name + " is disabled" : null;
         if (why != null)

@@ -77,11 +77,13 @@ namespace UnityEngine
 
         //------------------------------------------------------------------------------
 
-        // One frame of deltaTime real seconds: Start where due, Update, coroutines, then destroys.
+        // One frame of deltaTime real seconds for the components present at its start: Start where
+        // due, Update, coroutines, then the destroys.
         public static void Frame(float deltaTime)
         {
             Time.Advance(deltaTime);
-            foreach (Component comp in components.ToArray())
+            Component[] present = components.ToArray();
+            foreach (Component comp in present)
             {
                 if (IsLive(comp) && !comp.started)
                 {
@@ -89,14 +91,14 @@ namespace UnityEngine
                     Send(comp, "Start");
                 }
             }
-            foreach (Component comp in components.ToArray())
+            foreach (Component comp in present)
             {
                 if (IsLive(comp) && comp.started)
                 {
                     Send(comp, "Update");
                 }
             }
-            foreach (Component comp in components.ToArray())
+            foreach (Component comp in present)
             {
                 if (IsLive(comp) && comp is MonoBehaviour behaviour)
                 {

@@ -34,8 +34,6 @@ namespace UnityEngine
         {
             return Vector3.MoveTowards(current, target, maxDistanceDelta);
         }
-
-        public override string ToString() { return string.Format("({0:0.00}, {1:0.00})", x, y); }
     }
 
     //------------------------------------------------------------------------------
