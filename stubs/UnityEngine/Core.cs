@@ -41,8 +41,6 @@ namespace UnityEngine
 
         //------------------------------------------------------------------------------
 
-        //------------------------------------------------------------------------------
-
         // Clones a whole object tree; the clone is a root at the original's world position and
         // wakes at once when it is active.
         public static Object Instantiate(Object original)
