@@ -193,7 +193,7 @@ public class Host
         }
         int gameType = scene.Get<Dropdown>("drdownGType").value;
         Transform field = scene.gameField.transform;
-        Transform falling = scene.trailSphere.transform.parent;
+        Transform falling = FallingBox;
         for (int i = field.childCount - 1; i >= 0; i--)
         {
             Transform[] cells = field.GetChild(i).Cast<Transform>().OrderBy(cell => cell.position.x).ToArray();
@@ -218,6 +218,12 @@ public class Host
     static string Alpha(GameObject box)
     {
         return box.GetComponent<SpriteRenderer>().color.a.ToString("0.00", CultureInfo.InvariantCulture);
+    }
+
+    // The trail is parented to the box while it falls.
+    public Transform FallingBox
+    {
+        get { return scene.trailSphere.transform.parent; }
     }
 
     // The column (or row) of a world position: 0 at -4.48, one a cell of 1.28.

@@ -74,10 +74,9 @@ public sealed class Game : IDisposable
         return scene.Find(name).activeInHierarchy;
     }
 
-    // The falling box: the trail is parented to it while it falls.
     public Transform Falling
     {
-        get { return scene.trailSphere.activeSelf ? scene.trailSphere.transform.parent : null; }
+        get { return host.FallingBox; }
     }
 
     //------------------------------------------------------------------------------
