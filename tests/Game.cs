@@ -2,6 +2,7 @@
 // temporary PlayerPrefs file and a seeded Random.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -80,6 +81,13 @@ public sealed class Game : IDisposable
     }
 
     //------------------------------------------------------------------------------
+
+    // The player boxes shown on the cells of a game-field line (game type "Find result").
+    public Transform[] ShownPlayerBoxes(int line)
+    {
+        return scene.gameField.transform.GetChild(line).Cast<Transform>()
+            .Select(cell => cell.GetChild(0)).Where(box => box.gameObject.activeSelf).ToArray();
+    }
 
     // Waits for the next box while the active line fades in; null when none comes.
     public Transform NextBox()

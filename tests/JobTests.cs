@@ -108,8 +108,7 @@ public class JobTests
         using Game g = new Game().SkipIntro();
         g.Run("press F2");
         g.Drop();
-        Transform[] landed = System.Array.FindAll(g.scene.gameField.transform.GetChild(0).gameObject.GetComponentsInChildren<Transform>(),
-            tr => tr.GetComponent<BoxCtrl>() != null && tr.GetSiblingIndex() == 0);
+        Transform[] landed = g.ShownPlayerBoxes(0);
         Assert.Single(landed);
         Assert.Equal(Vector3.zero, landed[0].localPosition);
         Assert.True(landed[0].GetComponent<SpriteRenderer>().color.a < 1);

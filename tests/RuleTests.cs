@@ -5,16 +5,6 @@ using Xunit;
 
 public class RuleTests
 {
-    static int ShownPlayerBoxes(Transform line)
-    {
-        int shown = 0;
-        foreach (Transform cell in line)
-        {
-            shown += cell.GetChild(0).gameObject.activeSelf ? 1 : 0;
-        }
-        return shown;
-    }
-
     [Fact]
     public void OneCycle_MissResetsTheLine_SecondMissLoses()
     {
@@ -24,7 +14,7 @@ public class RuleTests
         g.Drop(false);
         Assert.Equal("Errors: 1", g.Text("eCountText"));
         Assert.True(g.Shown("eCountText"));
-        Assert.Equal(0, ShownPlayerBoxes(g.scene.gameField.transform.GetChild(0)));
+        Assert.Empty(g.ShownPlayerBoxes(0));
         Assert.Contains("audioResetLine", g.Run("show"));
         g.Drop(false);
         Assert.Equal("The game is lost", g.Text("txtMsg"));
