@@ -35,13 +35,13 @@ public class MusicCtrl : MonoBehaviour
     public void PlayMusicMenu()
     { // play a music theme
 
+        // The coroutine is started by name, so it must also be stopped by the same string
+        // name, whatever the volume; otherwise the watcher would keep playing game tracks in the
+        // menu.
+        StopCoroutine("DoCheckGameMusic");
+        if (audioSrc.isPlaying) { audioSrc.Stop(); }
         if (CheckVolume())
         {
-            // The coroutine is started by name, so it must also be stopped by the same string
-            // name; otherwise the watcher would replace the menu theme with a game track within a
-            // second.
-            StopCoroutine("DoCheckGameMusic");
-            if (audioSrc.isPlaying) { audioSrc.Stop(); }
             audioSrc.clip = menuMusic;
             audioSrc.loop = true;
             audioSrc.Play();

@@ -219,6 +219,14 @@ public class JobTests
         g.Run("press F3");
         g.Run("press F2");
         Assert.Contains("effects played: \n", g.Run("show"));
+        // Music volume at zero during a game (the slider moved as the settings would move it):
+        // back at the menu, raising it plays the menu theme, not the game tracks.
+        g.scene.Get<Slider>("sldMusicVol").value = 0;
+        g.host.Wait(1.5f);
+        g.Run("press F2");
+        g.scene.Get<Slider>("sldMusicVol").value = 1;
+        g.host.Wait(1.5f);
+        Assert.Contains("music playing: menuMusic", g.Run("show"));
     }
 
     [Fact]
