@@ -128,6 +128,11 @@ public class Host
         {
             output.WriteLine("intro");
         }
+        GameObject txtIntro = scene.Find("txtIntro");
+        if (txtIntro != null && txtIntro.activeInHierarchy)
+        {
+            output.WriteLine("txtIntro: " + txtIntro.GetComponent<Text>().text);
+        }
         ShowUI(scene.canvas.transform);
         ShowField();
         output.WriteLine("screen " + Screen.currentResolution.width + "x" + Screen.currentResolution.height);

@@ -101,7 +101,8 @@ public class Scene
     //------------------------------------------------------------------------------
 
     // Groups of columns of cells, each cell off its column's origin so that it slides in; columns
-    // past index 7 hide on arrival. Child 7 is the text enabled before the intro goes.
+    // past index 7 hide on arrival. Child 7 is the text that the intro shows and leaves behind
+    // when it goes; a blank placeholder names it.
     GameObject BuildSplash()
     {
         GameObject intro = Make("splash", null);
@@ -110,7 +111,7 @@ public class Scene
         {
             if (i == 7)
             {
-                Make("txtIntro", intro, false).AddComponent<Text>();
+                Make("txtIntro", intro, false).AddComponent<Text>().text = "(score text)";
             }
             GameObject group = Make("group" + i, intro);
             group.transform.localPosition = new Vector2(0, 4.48f - i * boxWidth);

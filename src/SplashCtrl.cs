@@ -36,8 +36,9 @@ public class SplashCtrl : MonoBehaviour
 
             if (moveToFld || Input.GetKeyDown(KeyCode.Escape))
             { // if field of cells on starting position
-                // enable score text
+                // enable score text and keep it when the splash is removed
                 transform.GetChild(7).gameObject.SetActive(true);
+                transform.GetChild(7).parent = transform.parent;
 
                 // make field of numbers visible and show menu panel
                 defGField.SetActive(true);

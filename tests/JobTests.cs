@@ -19,11 +19,13 @@ public class JobTests
             Assert.Equal(new Vector3(0, 0, -10), Camera.main.transform.position);
             Assert.Equal(6f, Camera.main.orthographicSize);
             Assert.True(g.Shown("BtnNewGame") && g.scene.defGField.activeSelf && g.scene.splash == null);
+            Assert.True(g.scene.Find("txtIntro") != null && g.Shown("txtIntro"));
         }
         using (Game g = new Game().SkipIntro())
         {
             Assert.Equal(6f, Camera.main.orthographicSize);
             Assert.True(g.Shown("BtnNewGame") && g.scene.splash == null && !g.host.quit);
+            Assert.True(g.scene.Find("txtIntro") != null && g.Shown("txtIntro"));
         }
     }
 
