@@ -84,7 +84,7 @@ namespace UnityEngine
     // Kept in a text file outside the repository, one key=value a line, written on each change.
     public static class PlayerPrefs
     {
-        static string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "multtable", "prefs.txt");
+        static string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "multtable", "prefs.txt");
         static Dictionary<string, string> values;
 
         // For the host: another file (tests use a temporary one).
