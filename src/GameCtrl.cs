@@ -548,7 +548,7 @@ public class GameCtrl : MonoBehaviour
     /// Returns true when every player box of the active line is already shown, i.e. the line is
     /// filled.
     /// </summary>
-    private bool IsActiveLineEmpty()
+    private bool IsActiveLineFilled()
     {
         foreach (Transform cell in activeLine.transform)
         {
@@ -562,10 +562,10 @@ public class GameCtrl : MonoBehaviour
 
     private void SetActiveBox()
     {
-        if (!IsActiveLineEmpty())
+        if (!IsActiveLineFilled())
         {
             // Picks a random start cell and walks forward, wrapping to 0, to the first cell whose
-            // player box is still hidden; the empty-line check above ensures such a cell exists,
+            // player box is still hidden; the filled-line check above ensures such a cell exists,
             // so the loop ends.
             int cellID = UnityEngine.Random.Range(0, activeLine.transform.childCount);
 
@@ -739,7 +739,7 @@ public class GameCtrl : MonoBehaviour
         {
             activeBox.GetComponent<BoxCtrl>().Flashing(3, 2);    //  number double flashes per action time
             PlayAudio(audioBoxCorrect, 1f);
-            if (IsActiveLineEmpty())
+            if (IsActiveLineFilled())
             {
                 if (AddPoints()) //  add score for NextLine (+10 per Line)
                 {
