@@ -421,7 +421,7 @@ public class GameCtrl : MonoBehaviour
         return true;
     }
 
-    private bool CheckCellsPos()
+    private bool CheckCellsAlpha()
     {
         // Raises the alpha of the first not yet opaque field box by 0.15 per frame and holds play
         // until every box of the active line is opaque.
@@ -440,9 +440,9 @@ public class GameCtrl : MonoBehaviour
 
     private bool CheckEffects()
     {
-        //  here can be more Effect checks (like CheckCellsPos()) :
+        //  here can be more Effect checks (like CheckCellsAlpha()) :
         bool isEffOn = CheckLinesPos();
-        if (!CheckCellsPos())
+        if (!CheckCellsAlpha())
         {
             isEffOn = false;
         }
