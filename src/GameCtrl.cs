@@ -730,12 +730,10 @@ public class GameCtrl : MonoBehaviour
     {
         TrailDisconnect();
         ParashuteDisconnect();
-        Transform curActiveBoxPrnt = activeBox.transform;
         //  if (game.box.X-pos == line.cell.X-pos)
-        Vector3 curActiveBoxPos = activeBox.transform.position;
         // The drop is correct only when the box belongs to the cell now sitting under its X
         // column; shuffled cells make this differ from the box's own sibling order.
-        if (curActiveBoxPrnt.IsChildOf(GetCellByFieldPos(GetCellID(curActiveBoxPos.x))))
+        if (activeBox.transform.IsChildOf(GetCellByFieldPos(GetCellID(activeBox.transform.position.x))))
         {
             activeBox.GetComponent<BoxCtrl>().Flashing(3, 2);    //  number double flashes per action time
             PlayAudio(audioBoxCorrect, 1f);
