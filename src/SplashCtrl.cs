@@ -91,27 +91,27 @@ public class SplashCtrl : MonoBehaviour
         bool pntOnDest = true;
         // Walks three levels below the splash: group, column, cell. Only cells at the third level
         // are moved, each toward its parent's origin.
-        foreach (Transform tr in transform)
+        foreach (Transform group in transform)
         {
-            foreach (Transform tr2 in tr)
+            foreach (Transform column in group)
             {
-                foreach (Transform tr3 in tr2)
+                foreach (Transform cell in column)
                 {
-                    if (tr3.gameObject.activeSelf)
+                    if (cell.gameObject.activeSelf)
                     {
                         // check position of square
-                        if (Vector2.Distance(tr3.localPosition, Vector2.zero) > 0.01f)
+                        if (Vector2.Distance(cell.localPosition, Vector2.zero) > 0.01f)
                         { // if position of square is not yet on start position
-                            tr3.localPosition = Vector2.MoveTowards(
-                                tr3.localPosition,
+                            cell.localPosition = Vector2.MoveTowards(
+                                cell.localPosition,
                                 Vector2.zero, speedCells * Time.deltaTime);
                             // One moving cell is enough to keep the splash running for another
                             // frame.
                             pntOnDest = false;
                         }
                         else // hide the square, if it is not needed
-                        if (tr3.parent.GetSiblingIndex() > 7)
-                        { tr3.gameObject.SetActive(false); }
+                        if (cell.parent.GetSiblingIndex() > 7)
+                        { cell.gameObject.SetActive(false); }
                     }
                 }
             }
