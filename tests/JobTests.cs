@@ -1,4 +1,4 @@
-// One short test a job of ../shared/DESIGN.md, played through the example's scene.
+// One short test for each thing the game lets the player do, played through the example's scene.
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;

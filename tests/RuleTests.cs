@@ -1,4 +1,4 @@
-// The rules that the jobs rest on: misses, scoring, winning by points, the line range and the
+// The game's rules: misses, scoring, winning by points, the line range and the
 // first-launch language.
 using UnityEngine;
 using Xunit;
